@@ -2,7 +2,7 @@ using EF6Model.Superplus;
 using System;
 using System.Collections.Generic;
 using Moq;
-using EntityFrameworkMock.Moq;
+using EntityFrameworkMock;
 using System.Linq;
 using Xunit;
 using RenmeraAPI.Providers.Database;

@@ -4,7 +4,6 @@ using NLog;
 using RenmeraAPI.Providers.RawTables.Search;
 using Microsoft.Extensions.Logging;
 using Moq;
-using EntityFrameworkMock.Moq;
 using EntityFrameworkMock;
 using EF6Model.Clinplus;
 using EF6Model.Superplus;

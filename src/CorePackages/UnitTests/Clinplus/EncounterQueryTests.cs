@@ -1,5 +1,5 @@
 using EF6Model.Clinplus;
-using EntityFrameworkMock.Moq;
+using EntityFrameworkMock;
 using Moq.Language.Flow;
 using System;
 using System.Collections.Generic;

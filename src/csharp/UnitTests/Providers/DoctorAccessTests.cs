@@ -4,7 +4,7 @@ using RenmeraAPI.Authentication;
 using RenmeraAPI.DataObjects;
 using RenmeraAPI.Providers.Database;
 using RenmeraAPI.Providers.DataObjects;
-using EntityFrameworkMock.Moq;
+using EntityFrameworkMock;
 using Moq;
 using Moq.Language.Flow;
 using Xunit;

@@ -1,4 +1,4 @@
-using EntityFrameworkMock.Moq;
+using EntityFrameworkMock;
 using Hl7.Fhir.Model;
 using Microsoft.Extensions.Logging;
 using Moq;

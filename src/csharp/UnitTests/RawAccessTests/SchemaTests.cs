@@ -1,6 +1,6 @@
 using EF6Model.Clinplus;
 using EF6Model.Superplus;
-using EntityFrameworkMock.Moq;
+using EntityFrameworkMock;
 using Microsoft.Extensions.Logging;
 using Moq;
 using System;

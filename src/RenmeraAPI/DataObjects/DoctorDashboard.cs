@@ -1,0 +1,9 @@
+namespace RenmeraAPI.DataObjects
+{
+    public class DoctorDashboard
+    {
+        public string DoctorCode { get; set; }
+        public string DoctorName { get; set; }
+        public string PracticeName { get; set; }
+    }
+}

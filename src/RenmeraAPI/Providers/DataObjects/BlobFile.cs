@@ -1,0 +1,14 @@
+namespace RenmeraAPI.Providers.DataObjects
+{
+    public class BlobFile
+    {
+        public enum BlobFileType
+        {
+            Result,
+            DICOMImage,
+            Pathology,
+            ENTIRE,
+            CROPPEDJPG
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenmeraAPI.Providers.Database
+{
+    public interface IIntramailQuery
+    {
+        int GetUnreadIntramailCount(string receiverName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenmeraAPI.Providers.Database
+{
+    public interface IPatientIDGenerator
+    {
+        int GetNextPatientIDFromGenerator();
+    }
+}
