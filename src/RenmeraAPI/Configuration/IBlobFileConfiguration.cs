@@ -1,0 +1,7 @@
+namespace RenmeraAPI.Configuration
+{
+    public interface IBlobFileConfiguration
+    {
+        string BlobsPath { get; }
+    }
+}
