@@ -1,7 +1,7 @@
 using Xunit;
 using RenmeraAPI.Providers.RawTables;
 using NLog;
-using RenmeraAPI.Providers.RawTables.Search;
+using static RenmeraAPI.Providers.RawTables.Search;
 using Microsoft.Extensions.Logging;
 using Moq;
 using EntityFrameworkMock;

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using System.Collections.Generic;
 using RenmeraAPI.Providers.RawTables;
-using RenmeraAPI.Providers.RawTables.Search;
+using static RenmeraAPI.Providers.RawTables.Search;
 using Moq;
 using Microsoft.Extensions.Logging;
 using EF6Model.Superplus;

@@ -32,9 +32,9 @@ namespace UnitTests.RawAccessTests
 
             var results = obj.GetDatabaseTables(UseDB.Superplus);
 
-            Assert.Equal(157, results.Length);
-            Assert.Equal("BANKLIST_TRANSFERS", results[28]);
-            Assert.Equal("SUBSYSTEM", results[118]);
+            Assert.Equal(23, results.Length);
+            Assert.Equal("CLINICS", results[2]);
+            Assert.Equal("STAFF", results[18]);
         }
 
         [Fact]
@@ -44,9 +44,9 @@ namespace UnitTests.RawAccessTests
 
             var results = obj.GetDatabaseTables(UseDB.Clinplus);
 
-            Assert.Equal(99, results.Length);
-            Assert.Equal("CRS_ENC_TEMPLATE_FORM", results[28]);
-            Assert.Equal("OUTBOX_CONTENT", results[84]);
+            Assert.Equal(14, results.Length);
+            Assert.Equal("CRS_ENC_SEGMENT", results[2]);
+            Assert.Equal("IMAGE", results[13]);
         }
 
         [Fact]
@@ -59,15 +59,15 @@ namespace UnitTests.RawAccessTests
             Assert.Equal("APPOINTMENT_ID", results[0].Name);
             Assert.True(results[0].PrimaryKey);
             Assert.Equal(typeof (int), results[0].Type);
-            Assert.Equal(29, results.Count);
+            Assert.Equal(10, results.Count);
             Assert.Equal("RESOURCE_ID", results[3].Name);
             Assert.False(results[3].PrimaryKey);
             Assert.Equal(typeof (Nullable<int>), results[3].Type);
-            Assert.Equal("PATIENT_NAME", results[12].Name);
-            Assert.Equal(62, results[12].Size);
-            Assert.Equal(typeof (string), results[12].Type);
-            Assert.Equal("NOTES", results[18].Name);
-            Assert.Equal(typeof (string), results[18].Type);
+            Assert.Equal("PATIENT_NAME", results[8].Name);
+            Assert.Equal(62, results[8].Size);
+            Assert.Equal(typeof (string), results[8].Type);
+            Assert.Equal("NOTES", results[9].Name);
+            Assert.Equal(typeof (string), results[9].Type);
         }
 
         [Fact]

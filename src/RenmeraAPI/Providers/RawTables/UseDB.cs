@@ -1,0 +1,8 @@
+namespace RenmeraAPI.Providers.RawTables
+{
+    public enum UseDB
+    {
+        Superplus,
+        Clinplus
+    }
+}
