@@ -30,7 +30,7 @@ namespace UnitTests
             this.ini.Setup(m => m.Read("BLOBFilesPath", section))
                     .Returns("C:\\RenmeraData\\blobs");
             this.ini.Setup(m => m.Read("RENMERA_SYSTEM", "Connection"))
-                    .Returns("ENCRYPTED_PASSWORD_PLACEHOLDER");
+                    .Returns("SOFcdjv1d1fXfkhlZbDPNVXZrikk9zK/Q20cA4P0EVw=");
             this.ini.Setup(m => m.Read("APIServicePort", section))
                     .Returns("1234");
             this.ini.Setup(m => m.Read("TraceLevel", apiServiceSection))
@@ -134,7 +134,7 @@ namespace UnitTests
         public void TestAppConfigurationMissingApiServicePort()
         {
             this.ini.Setup(m => m.Read("BLOBFilesPath", "session2")).Returns("C:\\RenmeraData\\blobs");
-            this.ini.Setup(m => m.Read("RENMERA_SYSTEM", "Connection")).Returns("ENCRYPTED_PASSWORD_PLACEHOLDER");
+            this.ini.Setup(m => m.Read("RENMERA_SYSTEM", "Connection")).Returns("SOFcdjv1d1fXfkhlZbDPNVXZrikk9zK/Q20cA4P0EVw=");
             this.ini.Setup(m => m.Read("APIServicePort", "session2")).Returns("");
             try
             {

@@ -1,0 +1,8 @@
+namespace Renmera.Encryption
+{
+    public interface IPassword
+    {
+        string HashPassword(string password);
+        bool VerifyPassword(string hash, string password);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RenmeraAPI.Configuration
+{
+    public class AppConfigurationException : Exception
+    {
+        public AppConfigurationException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using RenmeraAPI.DataObjects;
+
+namespace RenmeraAPI.Providers.DataObjects
+{
+    public interface IRenmeraPatientFactory
+    {
+        RenmeraPatient CreatePatient();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenmeraAPI.Providers.Database
+{
+    public interface IAuthQuery
+    {
+        string GetPasswordHash(string userName);
+    }
+}
