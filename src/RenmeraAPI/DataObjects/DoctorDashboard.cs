@@ -5,5 +5,7 @@ namespace RenmeraAPI.DataObjects
         public string DoctorCode { get; set; }
         public string DoctorName { get; set; }
         public string PracticeName { get; set; }
+        public AppointmentDetailList Appointments { get; set; }
+        public int ResultCount { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace RenmeraAPI.DataObjects
 {
@@ -16,5 +17,9 @@ namespace RenmeraAPI.DataObjects
         public string HomeSuburb { get; set; }
         public string HomePhone { get; set; }
         public string MobilePhone { get; set; }
+        public Appointment NextAppointment { get; set; }
+        public List<PatientEncounter> Encounters { get; set; }
+        public List<ResultSummary> Results { get; set; }
+        public List<Recall> Recalls { get; set; }
     }
 }

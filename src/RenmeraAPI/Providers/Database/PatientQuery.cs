@@ -192,10 +192,15 @@ namespace RenmeraAPI.Providers.Database
                 .ToList();
         }
 
+        public string GetWhereFilterClause(List<string> conditions)
+        {
+            return JoinConditions(conditions);
+        }
+
         /// <summary>
         /// Joins conditions into the text that follows the WHERE of DistinctPatients: "AND (condition) " a line.
         /// </summary>
-        public string GetWhereFilterClause(List<string> conditions)
+        public static string JoinConditions(List<string> conditions)
         {
             return string.Join("\r\n", conditions.Select(c => "AND (" + c + ") "));
         }

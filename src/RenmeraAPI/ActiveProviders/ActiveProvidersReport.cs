@@ -1,0 +1,11 @@
+using System;
+
+namespace RenmeraAPI.ActiveProviders
+{
+    public class ActiveProvidersReport
+    {
+        public DateTime Date { get; set; }
+        public int DatabaseId { get; set; }
+        public int TotalActiveProviders { get; set; }
+    }
+}
