@@ -21,8 +21,8 @@ namespace UnitTests
             // Setup test data
             var message = new SignalRRequestMessage
             {
-                Path = CAuthPath,
-                Method = HttpMethod.Post
+                Url = CAuthPath,
+                Method = "POST"
             };
             var mockMessage = new Mock<ISignalRMessageProcessor>();
             var mockHubConnection = new Mock<IHubConnectionWrapper>();
@@ -49,8 +49,8 @@ namespace UnitTests
             // Setup test data
             var message = new SignalRRequestMessage
             {
-                Path = "/api/v1/patient",
-                Method = HttpMethod.Post
+                Url = "/api/v1/patient",
+                Method = "POST"
             };
             var mockMessage = new Mock<ISignalRMessageProcessor>();
             var mockHubConnection = new Mock<IHubConnectionWrapper>();

@@ -1,0 +1,65 @@
+using System;
+using System.Threading.Tasks;
+using GatewayHelper;
+
+namespace RenmeraAPI.WebSocketsClient
+{
+    /// <summary>
+    /// One connection to a gateway hub: the hub calls ProcessMessage with a relayed request, the processor
+    /// answers it, and the answered message goes back through the hub's RecieveMessage. OTP codes are texted
+    /// through the hub's SendTextMessage.
+    /// </summary>
+    public class SignalRClientMethods : ISignalRMessageProcessor
+    {
+        private const string CRequestMethod = "ProcessMessage";
+        private const string CResponseMethod = "RecieveMessage";
+        private const string CTextMethod = "SendTextMessage";
+        private readonly string gatewayUrl;
+        private readonly string practiceId;
+        private readonly string accessToken;
+        private readonly Destination destination;
+        private readonly ISignalRMessageProcessor signalRProcessor;
+        private IHubConnectionWrapper hubConnection;
+
+        public SignalRClientMethods(string gatewayUrl, string practiceId, string accessToken, Destination destination, ISignalRMessageProcessor _signalRProcessor)
+        {
+            this.gatewayUrl = gatewayUrl;
+            this.practiceId = practiceId;
+            this.accessToken = accessToken;
+            this.destination = destination;
+            signalRProcessor = _signalRProcessor;
+            signalRProcessor.OtpGenerated += SendOtp;
+        }
+
+        event Func<AuthResult, Task> ISignalRMessageProcessor.OtpGenerated
+        {
+            add { signalRProcessor.OtpGenerated += value; }
+            remove { signalRProcessor.OtpGenerated -= value; }
+        }
+
+        /// <summary>Connects to the gateway as this practice.</summary>
+        public Task StartAsync()
+        {
+            var url = $"{gatewayUrl}?destination={destination}&practiceId={Uri.EscapeDataString(practiceId)}";
+            SetUpHubConnectionWrapper(new HubConnectionWrapper(url, accessToken));
+            return hubConnection.StartAsync();
+        }
+
+        public void SetUpHubConnectionWrapper(IHubConnectionWrapper hubConnectionWrapper)
+        {
+            hubConnection = hubConnectionWrapper;
+            hubConnection.On(CRequestMethod, ((ISignalRMessageProcessor)this).ProcessMessage);
+        }
+
+        async Task ISignalRMessageProcessor.ProcessMessage(SignalRRequestMessage message)
+        {
+            await signalRProcessor.ProcessMessage(message);
+            await hubConnection.InvokeAsync(CResponseMethod, message);
+        }
+
+        private Task SendOtp(AuthResult result)
+        {
+            return hubConnection.InvokeAsync(CTextMethod, result.MobileNumber, $"Your Renmera API code is {result.OtpCode}");
+        }
+    }
+}
