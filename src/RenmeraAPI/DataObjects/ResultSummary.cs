@@ -6,7 +6,7 @@ namespace RenmeraAPI.DataObjects
     public class ResultSummary
     {
         public int? DocumentID { get; set; }
-        public BlobFile.BlobFileType DocumentType { get; set; }
+        public Providers.DataObjects.BlobFile.BlobFileType DocumentType { get; set; }
         public int ResultID { get; set; }
         public int? Status { get; set; }
         public int? Priority { get; set; }

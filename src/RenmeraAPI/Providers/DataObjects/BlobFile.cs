@@ -1,3 +1,6 @@
+using System.IO;
+using System.Net.Http.Headers;
+
 namespace RenmeraAPI.Providers.DataObjects
 {
     public class BlobFile
@@ -10,5 +13,8 @@ namespace RenmeraAPI.Providers.DataObjects
             ENTIRE,
             CROPPEDJPG
         }
+
+        public Stream File { get; set; }
+        public MediaTypeHeaderValue FileType { get; set; }
     }
 }

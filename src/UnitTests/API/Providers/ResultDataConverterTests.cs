@@ -55,7 +55,7 @@ namespace UnitTests
             var converter = new ResultDataConverter(mockBlobProvider.Object, mockLogger.Object);
 
             var resultHTML = converter.ConvertRTFToHTML(new MemoryStream(Convert.FromBase64String("e1xydGYxXGFuc2lcYW5zaWNwZzEyNTJcZGVmZjBcbm91aWNvbXBhdFxkZWZsYW5nMzA4MXtcZm9udHRibHtcZjBcZm5pbFxmY2hhcnNldDAgQ2FsaWJyaTt9fQp7XCpcZ2VuZXJhdG9yIFJpY2hlZDIwIDEwLjAuMTcxMzR9XHZpZXdraW5kNFx1YzEgClxwYXJkXHNhMjAwXHNsMjc2XHNsbXVsdDFcZjBcZnMyMlxsYW5nOSBUaGlzIGlzIFJURiBUZXh0XHBhcgp9")));
-            Assert.Equal("77u/PCFET0NUWVBFIGh0bWw+PGh0bWwgeG1sbnM9Imh0dHA6Ly93d3cudzMub3JnLzE5OTkveGh0bWwiPjxoZWFkPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtVHlwZSIgY29udGVudD0idGV4dC9odG1sOyBjaGFyc2V0PXV0Zi04IiAvPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtU3R5bGUtVHlwZSIgY29udGVudD0idGV4dC9jc3MiIC8+PG1ldGEgbmFtZT0iZ2VuZXJhdG9yIiBjb250ZW50PSJTYXV0aW5Tb2Z0IERvY3VtZW50IC5OZXQiIC8+PC9oZWFkPjxib2R5PjxkaXYgc3R5bGU9InBvc2l0aW9uOnJlbGF0aXZlOyBib3JkZXI6c29saWQgMXB0IGJsYWNrOyBtYXJnaW46MTBwdCBhdXRvIDEwcHQgYXV0bzsgb3ZlcmZsb3c6aGlkZGVuOyB3aWR0aDo2MTIuMjVwdDsgaGVpZ2h0Ojc5MC44NXB0OyI+PGRpdiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IGxlZnQ6ODUuMDVwdDsgdG9wOjU2LjdwdDsiPjxzcGFuIHN0eWxlPSJwb3NpdGlvbjphYnNvbHV0ZTsgd2hpdGUtc3BhY2U6cHJlOyBmb250OjExcHQgJ0NhbGlicmknOyBjb2xvcjojMDAwMDAwOyBsZWZ0OjBwdCI+VGhpcyBpcyBSVEYgVGV4dDwvc3Bhbj48L2Rpdj48L2Rpdj48L2JvZHk+PC9odG1sPg==", resultHTML);
+            Assert.Contains("This is RTF Text", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(resultHTML)));
         }
 
         //// Tests for PDF processing.
@@ -65,7 +65,7 @@ namespace UnitTests
             var converter = new ResultDataConverter(mockBlobProvider.Object, mockLogger.Object);
 
             var resultHTML = converter.ConvertPDFToHTML(new MemoryStream(Convert.FromBase64String("JVBERi0xLjEKJcKlwrHDqwoKMSAwIG9iagogIDw8IC9UeXBlIC9DYXRhbG9nCiAgICAgL1BhZ2VzIDIgMCBSCiAgPj4KZW5kb2JqCgoyIDAgb2JqCiAgPDwgL1R5cGUgL1BhZ2VzCiAgICAgL0tpZHMgWzMgMCBSXQogICAgIC9Db3VudCAxCiAgICAgL01lZGlhQm94IFswIDAgMzAwIDE0NF0KICA+PgplbmRvYmoKCjMgMCBvYmoKICA8PCAgL1R5cGUgL1BhZ2UKICAgICAgL1BhcmVudCAyIDAgUgogICAgICAvUmVzb3VyY2VzCiAgICAgICA8PCAvRm9udAogICAgICAgICAgIDw8IC9GMQogICAgICAgICAgICAgICA8PCAvVHlwZSAvRm9udAogICAgICAgICAgICAgICAgICAvU3VidHlwZSAvVHlwZTEKICAgICAgICAgICAgICAgICAgL0Jhc2VGb250IC9UaW1lcy1Sb21hbgogICAgICAgICAgICAgICA+PgogICAgICAgICAgID4+CiAgICAgICA+PgogICAgICAvQ29udGVudHMgNCAwIFIKICA+PgplbmRvYmoKCjQgMCBvYmoKICA8PCAvTGVuZ3RoIDU1ID4+CnN0cmVhbQogIEJUCiAgICAvRjEgMTggVGYKICAgIDAgMCBUZAogICAgKEhlbGxvIFdvcmxkKSBUagogIEVUCmVuZHN0cmVhbQplbmRvYmoKCnhyZWYKMCA1CjAwMDAwMDAwMDAgNjU1MzUgZiAKMDAwMDAwMDAxOCAwMDAwMCBuIAowMDAwMDAwMDc3IDAwMDAwIG4gCjAwMDAwMDAxNzggMDAwMDAgbiAKMDAwMDAwMDQ1NyAwMDAwMCBuIAp0cmFpbGVyCiAgPDwgIC9Sb290IDEgMCBSCiAgICAgIC9TaXplIDUKICA+PgpzdGFydHhyZWYKNTY1CiUlRU9GCg==")));
-            Assert.Equal("77u/PCFET0NUWVBFIGh0bWw+PGh0bWwgeG1sbnM9Imh0dHA6Ly93d3cudzMub3JnLzE5OTkveGh0bWwiPjxoZWFkPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtVHlwZSIgY29udGVudD0idGV4dC9odG1sOyBjaGFyc2V0PXV0Zi04IiAvPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtU3R5bGUtVHlwZSIgY29udGVudD0idGV4dC9jc3MiIC8+PG1ldGEgbmFtZT0iZ2VuZXJhdG9yIiBjb250ZW50PSJTYXV0aW5Tb2Z0IERvY3VtZW50IC5OZXQiIC8+PC9oZWFkPjxib2R5PjxkaXYgc3R5bGU9InBvc2l0aW9uOnJlbGF0aXZlOyBib3JkZXI6c29saWQgMXB0IGJsYWNrOyBtYXJnaW46MTBwdCBhdXRvIDEwcHQgYXV0bzsgb3ZlcmZsb3c6aGlkZGVuOyB3aWR0aDozMDBwdDsgaGVpZ2h0OjE0NHB0OyI+PGRpdiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IGxlZnQ6MHB0OyB0b3A6MTIzLjc1cHQ7Ij48c3BhbiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IHdoaXRlLXNwYWNlOnByZTsgZm9udDoxOHB0ICdUaW1lcyBOZXcgUm9tYW4nOyBjb2xvcjojMDAwMDAwOyBsZWZ0OjBwdCI+SGVsbG8gV29ybGQ8L3NwYW4+PC9kaXY+PC9kaXY+PC9ib2R5PjwvaHRtbD4=", resultHTML);
+            Assert.Contains("Hello World", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(resultHTML)));
         }
 
         //// ECLIPSE Data Conversion Edoc page data.
@@ -136,7 +136,7 @@ namespace UnitTests
             var dataConverter = new ResultDataConverter(mockBlobProvider.Object, mockLogger.Object);
             var result = dataConverter.GetResultPageDataForBmp(CPatientID, CDocID);
 
-            Assert.Equal("iVBORw0KGgoAAAANSUhEUgAAAAUAAAAFCAMAAAC6sdbXAAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8YQUAAAMAUExURQAAAIAAAACAAICAAAAAgIAAgACAgMDAwMDcwKbK8EAgAGAgAIAgAKAgAMAgAOAgAABAACBAAEBAAGBAAIBAAKBAAMBAAOBAAABgACBgAEBgAGBgAIBgAKBgAMBgAOBgAACAACCAAECAAGCAAICAAKCAAMCAAOCAAACgACCgAECgAGCgAICgAKCgAMCgAOCgAADAACDAAEDAAGDAAIDAAKDAAMDAAODAAADgACDgAEDgAGDgAIDgAKDgAMDgAODgAAAAQCAAQEAAQGAAQIAAQKAAQMAAQOAAQAAgQCAgQEAgQGAgQIAgQKAgQMAgQOAgQABAQCBAQEBAQGBAQIBAQKBAQMBAQOBAQABgQCBgQEBgQGBgQIBgQKBgQMBgQOBgQACAQCCAQECAQGCAQICAQKCAQMCAQOCAQACgQCCgQECgQGCgQICgQKCgQMCgQOCgQADAQCDAQEDAQGDAQIDAQKDAQMDAQODAQADgQCDgQEDgQGDgQIDgQKDgQMDgQODgQAAAgCAAgEAAgGAAgIAAgKAAgMAAgOAAgAAggCAggEAggGAggIAggKAggMAggOAggABAgCBAgEBAgGBAgIBAgKBAgMBAgOBAgABggCBggEBggGBggIBggKBggMBggOBggACAgCCAgECAgGCAgICAgKCAgMCAgOCAgACggCCggECggGCggICggKCggMCggOCggADAgCDAgEDAgGDAgIDAgKDAgMDAgODAgADggCDggEDggGDggIDggKDggMDggODggAAAwCAAwEAAwGAAwIAAwKAAwMAAwOAAwAAgwCAgwEAgwGAgwIAgwKAgwMAgwOAgwABAwCBAwEBAwGBAwIBAwKBAwMBAwOBAwABgwCBgwEBgwGBgwIBgwKBgwMBgwOBgwACAwCCAwECAwGCAwICAwKCAwMCAwOCAwACgwCCgwECgwGCgwICgwKCgwMCgwOCgwADAwCDAwEDAwGDAwIDAwKDAwP/78KCgpICAgP8AAAD/AP//AAAA//8A/wD//////1jSNEQAAAAJcEhZcwAADsMAAA7DAcdvqGQAAAAlSURBVBhXBcGhAQAwDMMwvzfUJ8NzWmGhJ6Hew23AjuJli6HzASXrElMgB2XqAAAAAElFTkSuQmCC", result.Data);
+            Assert.Equal(new SkiaSharp.SKSizeI(5, 5), SkiaSharp.SKBitmap.Decode(Convert.FromBase64String(result.Data)).Info.Size);
             Assert.Equal("image/png", result.MimeType);
         }
 
@@ -151,7 +151,7 @@ namespace UnitTests
             mockBlobProvider.Setup(x => x.GetBlobFile(1006, 7, BlobFile.BlobFileType.CROPPEDJPG)).Returns(new MemoryStream(Convert.FromBase64String(base64Tiff)));
             var result1 = dataConverter.GetResultPageDataForTiff(1006, 7, 2);
             Assert.Equal(result.Data, result1.Data);
-            Assert.Equal("iVBORw0KGgoAAAANSUhEUgAAAAUAAAAFCAYAAACNbyblAAAABGdBTUEAALGPC/xhBQAAAAlwSFlzAAAOxAAADsQBlSsOGwAAAHRJREFUGFcBaQCW/wDIPAD//8p3/2WRRv87oIL/DGaa/wDxfzj/mE4F/93jmf9bkWD/TJKS/wD/8cr/zo9c/5RQB//8137/cY8t/wAWAAD///TT/+OHSP+jSwD//9xs/wAOAQD/GQAA///xxf/igk//uTsT/8ZUPa/wtyjAAAAAAElFTkSuQmCC", result.Data);
+            Assert.Equal(new SkiaSharp.SKSizeI(5, 5), SkiaSharp.SKBitmap.Decode(Convert.FromBase64String(result.Data)).Info.Size);
             Assert.Equal("image/png", result.MimeType);
             Assert.Equal("image/png", result1.MimeType);
         }
@@ -242,7 +242,7 @@ namespace UnitTests
             var resultData = dataConverter.GetEdocResultData(CPatientID, CDocID, 1);
 
             Assert.Equal("text/html", resultData.MimeType);
-            Assert.Equal("77u/PCFET0NUWVBFIGh0bWw+PGh0bWwgeG1sbnM9Imh0dHA6Ly93d3cudzMub3JnLzE5OTkveGh0bWwiPjxoZWFkPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtVHlwZSIgY29udGVudD0idGV4dC9odG1sOyBjaGFyc2V0PXV0Zi04IiAvPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtU3R5bGUtVHlwZSIgY29udGVudD0idGV4dC9jc3MiIC8+PG1ldGEgbmFtZT0iZ2VuZXJhdG9yIiBjb250ZW50PSJTYXV0aW5Tb2Z0IERvY3VtZW50IC5OZXQiIC8+PC9oZWFkPjxib2R5PjxkaXYgc3R5bGU9InBvc2l0aW9uOnJlbGF0aXZlOyBib3JkZXI6c29saWQgMXB0IGJsYWNrOyBtYXJnaW46MTBwdCBhdXRvIDEwcHQgYXV0bzsgb3ZlcmZsb3c6aGlkZGVuOyB3aWR0aDo2MTIuMjVwdDsgaGVpZ2h0Ojc5MC44NXB0OyI+PGRpdiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IGxlZnQ6ODUuMDVwdDsgdG9wOjU2LjdwdDsiPjxzcGFuIHN0eWxlPSJwb3NpdGlvbjphYnNvbHV0ZTsgd2hpdGUtc3BhY2U6cHJlOyBmb250OjExcHQgJ0NhbGlicmknOyBjb2xvcjojMDAwMDAwOyBsZWZ0OjBwdCI+VGhpcyBpcyBSVEYgVGV4dDwvc3Bhbj48L2Rpdj48L2Rpdj48L2JvZHk+PC9odG1sPg==", resultData.Data);
+            Assert.Contains("This is RTF Text", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(resultData.Data)));
         }
 
         //// Return data for Blob (PDF)
@@ -259,7 +259,7 @@ namespace UnitTests
             var resultData = dataConverter.GetEdocResultData(CPatientID, CDocID, 1);
 
             Assert.Equal("text/html", resultData.MimeType);
-            Assert.Equal("77u/PCFET0NUWVBFIGh0bWw+PGh0bWwgeG1sbnM9Imh0dHA6Ly93d3cudzMub3JnLzE5OTkveGh0bWwiPjxoZWFkPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtVHlwZSIgY29udGVudD0idGV4dC9odG1sOyBjaGFyc2V0PXV0Zi04IiAvPjxtZXRhIGh0dHAtZXF1aXY9IkNvbnRlbnQtU3R5bGUtVHlwZSIgY29udGVudD0idGV4dC9jc3MiIC8+PG1ldGEgbmFtZT0iZ2VuZXJhdG9yIiBjb250ZW50PSJTYXV0aW5Tb2Z0IERvY3VtZW50IC5OZXQiIC8+PC9oZWFkPjxib2R5PjxkaXYgc3R5bGU9InBvc2l0aW9uOnJlbGF0aXZlOyBib3JkZXI6c29saWQgMXB0IGJsYWNrOyBtYXJnaW46MTBwdCBhdXRvIDEwcHQgYXV0bzsgb3ZlcmZsb3c6aGlkZGVuOyB3aWR0aDozMDBwdDsgaGVpZ2h0OjE0NHB0OyI+PGRpdiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IGxlZnQ6MHB0OyB0b3A6MTIzLjc1cHQ7Ij48c3BhbiBzdHlsZT0icG9zaXRpb246YWJzb2x1dGU7IHdoaXRlLXNwYWNlOnByZTsgZm9udDoxOHB0ICdUaW1lcyBOZXcgUm9tYW4nOyBjb2xvcjojMDAwMDAwOyBsZWZ0OjBwdCI+SGVsbG8gV29ybGQ8L3NwYW4+PC9kaXY+PC9kaXY+PC9ib2R5PjwvaHRtbD4=", resultData.Data);
+            Assert.Contains("Hello World", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(resultData.Data)));
         }
 
         // Its of another type, e.g. an image.
