@@ -1,9 +1,8 @@
 // Stand-in for the Windows registry, which machines other than Windows lack: the Renmera server folder
 // comes from the environment variable RENMERA_SERVER_FOLDER instead.
 using System;
-using RenmeraAPI.Configuration;
 
-namespace Registry
+namespace RenmeraAPI.Configuration
 {
     public class EnvironmentRegistryAccess : IRegistryAccess
     {

@@ -10,6 +10,7 @@ schema=$(dirname "$(realpath "$0")")
 
 if ! command -v isql-fb >/dev/null; then
     echo "firebird3.0-server shared/firebird/sysdba_password/first_install password $sysdba_password" | debconf-set-selections
+    apt-get update -q
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q firebird3.0-server firebird3.0-utils
 fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/3050) 2>/dev/null; then
