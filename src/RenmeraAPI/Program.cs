@@ -11,11 +11,13 @@ using Microsoft.AspNetCore.Mvc.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Renmera.Encryption;
+using RenmeraAPI.ActiveProviders;
 using RenmeraAPI.Authentication;
 using RenmeraAPI.Configuration;
 using RenmeraAPI.Providers.Database;
 using RenmeraAPI.Providers.DataObjects;
 using RenmeraAPI.Providers.RawTables;
+using RenmeraAPI.WebSocketsClient;
 
 namespace RenmeraAPI
 {
@@ -62,6 +64,7 @@ namespace RenmeraAPI
             services.AddScoped<IScheduleSlotProvider, ScheduleSlotProvider>();
             services.AddScoped<IPatientEncounterProvider, PatientEncounterProvider>();
             services.AddScoped<IResultSummaryProvider, ResultSummaryProvider>();
+            services.AddScoped<IActiveProvidersProvider, ActiveProvidersProvider>();
             services.AddScoped<ClinicDetailsProvider>();
             services.AddScoped<DoctorDashboardProvider>();
             services.AddScoped<TreatingDoctorProvider>();
@@ -78,6 +81,12 @@ namespace RenmeraAPI
             services.AddScoped<ResultDetailsProvider>();
             services.AddScoped<IRawGeneralProvider, RawGeneralProvider>();
             services.AddScoped<RawSchemaProvider>();
+
+            services.AddHostedService<GatewayConnections>();
+            if (!string.IsNullOrEmpty(configuration.ActiveProvidersReportUrl))
+            {
+                services.AddHostedService<ActiveProviderReportJob>();
+            }
 
             services.AddAuthentication(BearerTokenDefaults.AuthenticationScheme)
                 .AddBearerToken(options => options.BearerTokenExpiration = TimeSpan.FromMinutes(configuration.TokenTimeout));

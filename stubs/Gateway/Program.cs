@@ -14,7 +14,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Gateway
 {
-    public static class Program
+    public class Program
     {
         private static readonly HashSet<string> HopHeaders = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {

@@ -40,6 +40,8 @@ namespace RenmeraAPI.Configuration
             LogLevel = LogLevel.AllLevels.FirstOrDefault(l => string.Equals(l.Name, traceLevel, StringComparison.OrdinalIgnoreCase)) ?? LogLevel.Info;
             UseHttps = bool.TryParse(ini.Read("UseHTTPS", ApiSection), out bool https) && https;
             GatewayServers = (ini.Read("GatewayServers", ApiSection) ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+            GatewayPracticeId = ini.Read("GatewayPracticeId", ApiSection);
+            ActiveProvidersReportUrl = ini.Read("ActiveProvidersReportUrl", ApiSection);
             TokenTimeout = double.TryParse(ini.Read("OAuthTokenTimeout", ApiSection), NumberStyles.Float, CultureInfo.InvariantCulture, out double timeout) ? timeout : 60;
         }
 
@@ -56,6 +58,16 @@ namespace RenmeraAPI.Configuration
         public LogLevel LogLevel { get; }
         public bool UseHttps { get; }
         public string[] GatewayServers { get; }
+
+        /// <summary>
+        /// The id under which the gateways know this practice.
+        /// </summary>
+        public string GatewayPracticeId { get; }
+
+        /// <summary>
+        /// Where the daily active-provider report goes; no report is sent where it is empty.
+        /// </summary>
+        public string ActiveProvidersReportUrl { get; }
 
         /// <summary>
         /// The lifetime of a sign-in token in minutes, 60 when the INI file gives none.

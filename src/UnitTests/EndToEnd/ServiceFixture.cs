@@ -16,7 +16,8 @@ namespace UnitTests.EndToEnd
 {
     /// <summary>
     /// The real service over Firebird test databases made by the project's script and seeded from the SQL files
-    /// beside this one, with its INI file and a patient's blob zip in a folder of its own.
+    /// beside this one, with its INI file and a patient's blob zip in a folder of its own; in memory, or on a port
+    /// of this machine where one is given.
     /// </summary>
     public class ServiceFixture : IDisposable
     {
@@ -25,10 +26,16 @@ namespace UnitTests.EndToEnd
         private const string CEncryptedPassword = "SOFcdjv1d1fXfkhlZbDPNVXZrikk9zK/Q20cA4P0EVw=";
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "renmera-e2e-" + Guid.NewGuid().ToString("N"));
+        private readonly Uri address;
+
         public WebApplicationFactory<RenmeraAPI.Program> Factory { get; }
         public HttpClient Client { get; }
 
-        public ServiceFixture()
+        public ServiceFixture() : this("", null)
+        {
+        }
+
+        internal ServiceFixture(string serviceSettings, int? port)
         {
             string here = Here();
             Run("bash", $"{here}/../../RenmeraAPI/Database/create-databases.sh {Folder}/db {CDatabasePassword}");
@@ -39,12 +46,14 @@ namespace UnitTests.EndToEnd
 
             File.WriteAllText(Path.Combine(Folder, "CRS_APP_Server.ini"), $@"[session1]
 BLOBFilesPath={Folder}/blobs
-APIServicePort=5080
+APIServicePort={port ?? 5080}
 PatientsDatabasePath=localhost:{Folder}/db/superplus.fdb
 ClinicalDatabasePath=localhost:{Folder}/db/clinplus.fdb
 port=5081
 [Connection]
 RENMERA_SYSTEM={CEncryptedPassword}
+[RenmeraAPIService]
+{serviceSettings}
 [Configuration]
 OfficeHIServicePort=5082
 [RenmeraClinicalService]
@@ -60,14 +69,20 @@ Port=5083
 
             Environment.SetEnvironmentVariable("RENMERA_SERVER_FOLDER", Folder);
             Factory = new WebApplicationFactory<RenmeraAPI.Program>();
-            Client = Factory.CreateClient();
+            if (port != null)
+            {
+                Factory.UseKestrel();
+                Factory.StartServer();
+                address = new Uri("http://127.0.0.1:" + port);
+            }
+            Client = NewClient();
             Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SignIn("PDAWSON", "secret").Result.GetProperty("accessToken").GetString());
         }
 
         public async Task<JsonElement> SignIn(string username, string password)
         {
             var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = username, ["password"] = password });
-            var response = await Factory.CreateClient().PostAsync("/api/v1/auth", form);
+            var response = await NewClient().PostAsync("/api/v1/auth", form);
             return await response.Content.ReadFromJsonAsync<JsonElement>();
         }
 
@@ -76,6 +91,14 @@ Port=5083
             var response = await Client.GetAsync("/api/v1/" + url);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadFromJsonAsync<JsonElement>();
+        }
+
+        /// <summary>
+        /// A client of the service, in memory or on its port.
+        /// </summary>
+        public HttpClient NewClient()
+        {
+            return address == null ? Factory.CreateClient() : new HttpClient { BaseAddress = address };
         }
 
         public void Dispose()
