@@ -1,5 +1,4 @@
 using System;
-using RenmeraAPI.Providers.DataObjects;
 
 namespace RenmeraAPI.DataObjects
 {
