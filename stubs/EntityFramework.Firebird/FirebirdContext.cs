@@ -117,8 +117,9 @@ namespace EntityFramework.Firebird
                     }
                     else
                     {
-                        var ids = JoinTable(Table(type) + "_" + navigation.Name, key.Name, key.GetValue(row), Keys(itemType)[0].Name);
-                        items = items.Where(i => ids.Contains(Keys(itemType)[0].GetValue(i)));
+                        var otherKey = Keys(itemType)[0];
+                        var ids = JoinTable(Table(type) + "_" + navigation.Name, key.Name, key.GetValue(row), otherKey.Name);
+                        items = items.Where(i => ids.Contains(otherKey.GetValue(i)));
                     }
                     var collection = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(itemType));
                     foreach (object item in items)

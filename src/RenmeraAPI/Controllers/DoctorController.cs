@@ -11,17 +11,15 @@ namespace RenmeraAPI.Controllers
         private readonly TreatingDoctorProvider treatingDoctorProvider;
         private readonly DoctorDashboardProvider dashboardProvider;
         private readonly IAppointmentProvider appointmentProvider;
-        private readonly IScheduleSlotProvider scheduleSlotProvider;
         private readonly IResultSummaryProvider resultSummaryProvider;
         private readonly IIntramailQuery intramailQuery;
 
         public DoctorController(TreatingDoctorProvider treatingDoctorProvider, DoctorDashboardProvider dashboardProvider, IAppointmentProvider appointmentProvider,
-            IScheduleSlotProvider scheduleSlotProvider, IResultSummaryProvider resultSummaryProvider, IIntramailQuery intramailQuery)
+            IResultSummaryProvider resultSummaryProvider, IIntramailQuery intramailQuery)
         {
             this.treatingDoctorProvider = treatingDoctorProvider;
             this.dashboardProvider = dashboardProvider;
             this.appointmentProvider = appointmentProvider;
-            this.scheduleSlotProvider = scheduleSlotProvider;
             this.resultSummaryProvider = resultSummaryProvider;
             this.intramailQuery = intramailQuery;
         }
@@ -44,13 +42,7 @@ namespace RenmeraAPI.Controllers
         [HttpGet("appointments")]
         public ActionResult Appointments(DateTime? date, int? from, int take = 20)
         {
-            string doctorCode = DoctorCode;
-            DateTime day = date ?? DateTime.Today;
-            return Ok(new
-            {
-                Appointments = appointmentProvider.GetAppointmentDetailList(doctorCode, day, from, null, take),
-                Slots = scheduleSlotProvider.GetScheduleSlots(doctorCode, day)
-            });
+            return Ok(appointmentProvider.GetAppointmentDetailList(DoctorCode, date ?? DateTime.Today, from, null, take));
         }
 
         [HttpGet("results")]

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace RenmeraAPI.DataObjects
 {
     /// <summary>
-    /// A page of a doctor's appointments, with the count of all of them and the day's first and last scheduled times.
+    /// A page of a doctor's appointments, with the count of all of them, the day's schedule slots and their first and last times.
     /// </summary>
     public class AppointmentDetailList
     {
@@ -13,5 +13,6 @@ namespace RenmeraAPI.DataObjects
         public List<Appointment> Appointments { get; set; }
         public DateTime? DayStartTime { get; set; }
         public DateTime? DayEndTime { get; set; }
+        public List<ScheduleSlot> Slots { get; set; }
     }
 }

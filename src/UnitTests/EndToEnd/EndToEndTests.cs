@@ -118,7 +118,7 @@ namespace UnitTests.EndToEnd
         public async Task DoctorsAppointmentsForADayWithSlots()
         {
             var day = await service.Get("doctor/appointments?date=2026-03-02");
-            Assert.Equal(1, day.GetProperty("Appointments").GetProperty("TotalCount").GetInt32());
+            Assert.Equal(1, day.GetProperty("TotalCount").GetInt32());
             Assert.Equal(4, day.GetProperty("Slots").GetArrayLength());
         }
 

@@ -49,7 +49,8 @@ namespace RenmeraAPI.Providers.DataObjects
                 From = offset ?? 0,
                 Appointments = Page(doctorCode, appointments, offset, limit),
                 DayStartTime = slots.Min(s => (DateTime?)s.Start),
-                DayEndTime = slots.Max(s => (DateTime?)s.End)
+                DayEndTime = slots.Max(s => (DateTime?)s.End),
+                Slots = slots
             };
         }
 
