@@ -1,7 +1,7 @@
 // Stand-in for the EF6 Firebird provider (EntityFramework.Firebird), which is not served here: it gives the
 // program a context whose sets hold the rows of the Firebird tables, read with FirebirdClient when a set is first
-// used, with their navigations joined in memory; LINQ runs over those rows, and SaveChanges writes added and
-// changed rows back (INSERT, or UPDATE by key).
+// used, with their navigations joined in memory; LINQ runs over those rows (with SQL's NULL semantics for a method
+// called on NULL text), and SaveChanges writes added and changed rows back (INSERT, or UPDATE by key).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,7 +45,9 @@ namespace EntityFramework.Firebird
         {
             var lazy = new Lazy<DbSet<TEntity>>(() =>
             {
-                var dbSet = new DbSetMock<TEntity>(Rows(typeof(TEntity)).Cast<TEntity>()).Object;
+                var mockSet = new DbSetMock<TEntity>(Rows(typeof(TEntity)).Cast<TEntity>());
+                var dbSet = mockSet.Object;
+                mockSet.As<IQueryable<TEntity>>().Setup(x => x.Provider).Returns(new NullSemanticsQuery<TEntity>(((IQueryable)dbSet).Expression));
                 sets[typeof(TEntity)] = dbSet;
                 return dbSet;
             });

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
@@ -112,6 +113,15 @@ namespace UnitTests.EndToEnd
             var dashboard = await service.Get("doctor/dashboard");
             Assert.Equal("Renmera Test Practice", dashboard.GetProperty("PracticeName").GetString());
             Assert.Equal(2, dashboard.GetProperty("ResultCount").GetInt32());
+        }
+
+        [Fact]
+        public async Task StaffWithoutDoctorCodeHasNoDashboardAndNoResults()
+        {
+            var client = service.NewClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await service.SignIn("RECEPTION", "secret")).GetProperty("accessToken").GetString());
+            Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/v1/doctor/dashboard")).StatusCode);
+            Assert.Equal("0", await client.GetStringAsync("/api/v1/doctor/results/count"));
         }
 
         [Fact]

@@ -24,10 +24,14 @@ namespace RenmeraAPI.Providers.DataObjects
         }
 
         /// <summary>
-        /// The doctor's current results, each with its patient.
+        /// The doctor's current results, each with its patient; none for a staff member without a doctor code.
         /// </summary>
         public List<ResultSummary> GetCurrentResultSummariesForDoctor(string doctorCode, int? offset = null, int limit = 10)
         {
+            if (doctorCode == null)
+            {
+                return new List<ResultSummary>();
+            }
             var roles = doctorQuery.GetDoctorRoles(doctorCode.ToUpper(), out string userName);
             var summaries = resultQuery.GetResultSummary(userName, roles, offset, limit);
             summaries.ForEach(s => s.Patient = patientQuery.GetPatientFromID(s.PatientID));

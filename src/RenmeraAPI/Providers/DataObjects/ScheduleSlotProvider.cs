@@ -23,7 +23,7 @@ namespace RenmeraAPI.Providers.DataObjects
         public List<ScheduleSlot> GetScheduleSlots(string doctorCode, DateTime date)
         {
             var slots = new List<ScheduleSlot>();
-            foreach (var schedule in doctorQuery.GetDoctorSchedulesAtClinic(doctorCode.ToUpper(), date))
+            foreach (var schedule in doctorQuery.GetDoctorSchedulesAtClinic(doctorCode?.ToUpper(), date))
             {
                 int day = (date.Date - schedule.BEGIN_DATE.Value.Date).Days;
                 day = schedule.DAYS_TO_REPEAT > 0 ? day % schedule.DAYS_TO_REPEAT.Value : day;

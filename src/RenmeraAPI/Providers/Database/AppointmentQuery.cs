@@ -25,7 +25,7 @@ namespace RenmeraAPI.Providers.Database
             DateTime from = fromDate.Date;
             DateTime to = toDate ?? from.AddDays(1);
             return Appointments(superplus.UNIFIED_APPOINTMENTS
-                .Where(a => a.DOCTOR_CODE.Trim() == doctorCode.Trim() && a.START_POINT >= from && a.START_POINT < to));
+                .Where(a => doctorCode != null && a.DOCTOR_CODE.Trim() == doctorCode.Trim() && a.START_POINT >= from && a.START_POINT < to));
         }
 
         public IQueryable<Appointment> GetNextAppointmentForPatient(int patientId)

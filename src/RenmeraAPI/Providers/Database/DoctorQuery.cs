@@ -7,7 +7,7 @@ using RenmeraAPI.DataObjects;
 namespace RenmeraAPI.Providers.Database
 {
     /// <summary>
-    /// Doctors, their staff records and schedules. Doctor codes are compared without their padding.
+    /// Doctors, their staff records and schedules. Doctor codes are compared without their padding; a null code matches none.
     /// </summary>
     public class DoctorQuery : IDoctorQuery
     {
@@ -143,7 +143,7 @@ namespace RenmeraAPI.Providers.Database
                 .Select(e => e.CLINIC_CODE);
 
             return superplus.SCHEDULES
-                .Where(s => s.DOCTOR_CODE.Trim() == doctorCode.Trim()
+                .Where(s => doctorCode != null && s.DOCTOR_CODE.Trim() == doctorCode.Trim()
                     && s.BEGIN_DATE <= date
                     && (s.END_DATE == null || s.END_DATE >= date)
                     && activeClinics.Contains(s.CLINIC_CODE)
@@ -154,7 +154,7 @@ namespace RenmeraAPI.Providers.Database
 
         private IQueryable<STAFF> ActiveStaff(string doctorCode)
         {
-            return superplus.STAFF.Where(s => s.DOCTOR_CODE.Trim() == doctorCode.Trim().ToUpper() && s.IS_ACTIVE == "Y");
+            return superplus.STAFF.Where(s => doctorCode != null && s.DOCTOR_CODE.Trim() == doctorCode.Trim().ToUpper() && s.IS_ACTIVE == "Y");
         }
     }
 }
