@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using GatewayHelper;
 using Microsoft.AspNetCore.Builder;
@@ -36,7 +37,10 @@ namespace Gateway
             app.Run();
         }
 
-        /// <summary>Sends the request to the practice's connection and writes back its answer (404 if none is connected, 504 if none comes in 100 s).</summary>
+        /// <summary>
+        /// Sends the request to the practice's connection and writes back its answer, decoded where it came in base64
+        /// (404 if none is connected, 504 if none comes in 100 s).
+        /// </summary>
         private static async Task Relay(HttpContext context, string practiceId, string path, IHubContext<GatewayHub> hub)
         {
             if (!GatewayHub.Practices.TryGetValue(practiceId, out var connectionId))
@@ -73,11 +77,12 @@ namespace Gateway
                 GatewayHub.Waiting.TryRemove(message.Id, out _);
             }
             context.Response.StatusCode = response.Code;
+            bool base64 = response.Headers.Remove(SignalRResponseMessage.CBase64Header, out string encoding) && encoding == "base64";
             foreach (var header in response.Headers.Where(h => !HopHeaders.Contains(h.Key)))
             {
                 context.Response.Headers[header.Key] = header.Value;
             }
-            await context.Response.WriteAsync(response.Data ?? "");
+            await context.Response.Body.WriteAsync(base64 ? Convert.FromBase64String(response.Data) : Encoding.UTF8.GetBytes(response.Data ?? ""));
         }
     }
 }

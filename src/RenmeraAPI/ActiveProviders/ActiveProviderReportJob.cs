@@ -14,8 +14,8 @@ using RenmeraAPI.Providers.DataObjects;
 namespace RenmeraAPI.ActiveProviders
 {
     /// <summary>
-    /// Runs the active-provider report at start and then once a day: the report of the day after the last stats
-    /// date, when one is due, goes to the report URL setting, and the stats date moves on once it has arrived.
+    /// Runs the active-provider report at start and then once a day: the report of each finished day after the last
+    /// stats date goes, in order, to the report URL setting, and the stats date moves on as each one arrives.
     /// </summary>
     public class ActiveProviderReportJob : BackgroundService
     {
@@ -57,9 +57,14 @@ namespace RenmeraAPI.ActiveProviders
                     services.GetRequiredService<IDoctorQuery>(), services.GetRequiredService<IActiveProvidersQuery>(),
                     services.GetRequiredService<IActiveProvidersProvider>(), httpClient, superplus, configuration.ActiveProvidersReportUrl);
 
-                var reportData = report.GenerateReport();
-                if (reportData != null && (await report.SendReport(reportData)).IsSuccessStatusCode)
+                for (var reportData = report.GenerateReport(); reportData != null; reportData = report.GenerateReport())
                 {
+                    var response = await report.SendReport(reportData);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        logger.LogWarning("The active-provider report for {Date} was answered {StatusCode}", reportData.Date, (int)response.StatusCode);
+                        return;
+                    }
                     report.UpdateStatsDate(reportData.Date);
                     logger.LogInformation("Active-provider report sent for {Date}", reportData.Date);
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,8 +15,8 @@ using RenmeraAPI.Configuration;
 namespace RenmeraAPI.WebSocketsClient
 {
     /// <summary>
-    /// At start, opens a connection to each gateway server of the settings and keeps it; the requests that arrive
-    /// through it are sent on to this service's own URL.
+    /// At start, opens a connection to each gateway server of the settings, trying again until it is open, and keeps
+    /// it; the requests that arrive through it are sent on to this service's own URL.
     /// </summary>
     public class GatewayConnections : BackgroundService
     {
@@ -31,23 +32,60 @@ namespace RenmeraAPI.WebSocketsClient
             this.logger = logger;
         }
 
-        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        protected override Task ExecuteAsync(CancellationToken stoppingToken)
         {
             var ownUrl = new Uri((configuration.UseHttps ? "https" : "http") + "://localhost:" + configuration.Port);
             foreach (string gatewayUrl in configuration.GatewayServers)
             {
-                var superplus = scopeFactory.CreateScope().ServiceProvider.GetRequiredService<SuperplusDB>();
-                var processor = new SignalRMessageProcessor(new HttpClient { BaseAddress = ownUrl }, new ApiUserAuthentication(superplus), logger);
-                var connection = new SignalRClientMethods(gatewayUrl, configuration.GatewayPracticeId, null, Destination.Practice, processor);
+                var processor = new ScopedMessageProcessor(this, new HttpClient { BaseAddress = ownUrl });
+                connections.Add(new SignalRClientMethods(gatewayUrl, configuration.GatewayPracticeId, null, Destination.Practice, processor, logger));
+            }
+            return Task.WhenAll(connections.Zip(configuration.GatewayServers, (connection, gatewayUrl) => Connect(connection, gatewayUrl, stoppingToken)));
+        }
+
+        private async Task Connect(SignalRClientMethods connection, string gatewayUrl, CancellationToken stoppingToken)
+        {
+            while (true)
+            {
                 try
                 {
                     await connection.StartAsync();
-                    connections.Add(connection);
                     logger.LogInformation("Connected to the gateway {GatewayUrl}", gatewayUrl);
+                    return;
                 }
                 catch (Exception exception)
                 {
-                    logger.LogError(exception, "Cannot connect to the gateway {GatewayUrl}", gatewayUrl);
+                    logger.LogWarning("Cannot connect to the gateway {GatewayUrl} ({Error}); trying again", gatewayUrl, exception.Message);
+                }
+                await Task.Delay(HubConnectionWrapper.RetryDelay, stoppingToken);
+            }
+        }
+
+        /// <summary>
+        /// Answers each relayed request through a processor over a scope of its own, so that a sign-in reads the
+        /// API access records as they stand in the database then.
+        /// </summary>
+        private class ScopedMessageProcessor : ISignalRMessageProcessor
+        {
+            private readonly GatewayConnections owner;
+            private readonly HttpClient httpClient;
+
+            public event Func<AuthResult, Task> OtpGenerated;
+
+            public ScopedMessageProcessor(GatewayConnections owner, HttpClient httpClient)
+            {
+                this.owner = owner;
+                this.httpClient = httpClient;
+            }
+
+            public async Task ProcessMessage(SignalRRequestMessage message)
+            {
+                using (var scope = owner.scopeFactory.CreateScope())
+                {
+                    var superplus = scope.ServiceProvider.GetRequiredService<SuperplusDB>();
+                    var processor = new SignalRMessageProcessor(httpClient, new ApiUserAuthentication(superplus), owner.logger);
+                    processor.OtpGenerated += OtpGenerated;
+                    await processor.ProcessMessage(message);
                 }
             }
         }

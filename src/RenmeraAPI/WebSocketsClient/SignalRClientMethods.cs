@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using GatewayHelper;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace RenmeraAPI.WebSocketsClient
 {
@@ -19,15 +21,18 @@ namespace RenmeraAPI.WebSocketsClient
         private readonly string accessToken;
         private readonly Destination destination;
         private readonly ISignalRMessageProcessor signalRProcessor;
+        private readonly ILogger logger;
         private IHubConnectionWrapper hubConnection;
 
-        public SignalRClientMethods(string gatewayUrl, string practiceId, string accessToken, Destination destination, ISignalRMessageProcessor _signalRProcessor)
+        public SignalRClientMethods(string gatewayUrl, string practiceId, string accessToken, Destination destination, ISignalRMessageProcessor _signalRProcessor,
+            ILogger logger = null)
         {
             this.gatewayUrl = gatewayUrl;
             this.practiceId = practiceId;
             this.accessToken = accessToken;
             this.destination = destination;
             signalRProcessor = _signalRProcessor;
+            this.logger = logger ?? NullLogger.Instance;
             signalRProcessor.OtpGenerated += SendOtp;
         }
 
@@ -41,7 +46,7 @@ namespace RenmeraAPI.WebSocketsClient
         public Task StartAsync()
         {
             var url = $"{gatewayUrl}?destination={destination}&practiceId={Uri.EscapeDataString(practiceId)}";
-            SetUpHubConnectionWrapper(new HubConnectionWrapper(url, accessToken));
+            SetUpHubConnectionWrapper(new HubConnectionWrapper(url, accessToken, logger));
             return hubConnection.StartAsync();
         }
 

@@ -15,8 +15,8 @@ namespace RenmeraAPI.WebSocketsClient
 {
     /// <summary>
     /// Answers requests relayed by the gateway by sending them to this service (the HttpClient's BaseAddress).
-    /// A sign-in (/api/v1/auth) must first pass the API key in its access_token header (XXX:id:apikey) and,
-    /// where the user needs one, an OTP code.
+    /// A sign-in (/api/v1/auth, however the path is written) must first pass the API key in its access_token header
+    /// (XXX:id:apikey) and, where the user needs one, an OTP code. An answer that is not text goes back in base64.
     /// </summary>
     public class SignalRMessageProcessor : ISignalRMessageProcessor
     {
@@ -39,7 +39,7 @@ namespace RenmeraAPI.WebSocketsClient
         {
             var baseUrl = httpClient.BaseAddress.GetLeftPart(UriPartial.Authority);
             message.Response = new SignalRResponseMessage();
-            if (!string.Equals(message.Url, CAuthUrl, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(new Uri(baseUrl + message.Url).AbsolutePath.TrimEnd('/'), CAuthUrl, StringComparison.OrdinalIgnoreCase))
             {
                 await ProcessNormalMessage(message, baseUrl, message.Response);
                 return;
@@ -99,7 +99,16 @@ namespace RenmeraAPI.WebSocketsClient
             using (var httpResponse = await httpClient.SendAsync(request))
             {
                 response.Code = (int)httpResponse.StatusCode;
-                response.Data = await httpResponse.Content.ReadAsStringAsync();
+                string mediaType = httpResponse.Content.Headers.ContentType?.MediaType ?? "text/plain";
+                if (mediaType.StartsWith("text/") || mediaType.EndsWith("json") || mediaType.EndsWith("xml"))
+                {
+                    response.Data = await httpResponse.Content.ReadAsStringAsync();
+                }
+                else
+                {
+                    response.Data = Convert.ToBase64String(await httpResponse.Content.ReadAsByteArrayAsync());
+                    response.Headers[SignalRResponseMessage.CBase64Header] = "base64";
+                }
                 foreach (var header in httpResponse.Headers.Concat(httpResponse.Content.Headers))
                 {
                     response.Headers[header.Key] = string.Join(",", header.Value);

@@ -118,18 +118,38 @@ namespace UnitTests.EndToEnd
         }
 
         [Fact]
-        public async Task DailyReportReachesGatewayAndMovesStatsDate()
+        public async Task SignInWithTrailingSlashGetsOtpChallenge()
+        {
+            await fixture.WaitForLog("Practice PRAC1 connected");
+            var response = await SignIn(null, "auth/", "XXX:2:KEY2");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Equal("OTP", response.Headers.WwwAuthenticate.Single().Scheme);
+        }
+
+        [Fact]
+        public async Task BlobFileArrivesByteForByte()
+        {
+            await fixture.WaitForLog("Practice PRAC1 connected");
+            var request = new HttpRequestMessage(HttpMethod.Get, "blobs/1001/1/2");
+            request.Headers.Authorization = fixture.Service.Client.DefaultRequestHeaders.Authorization;
+            var response = await fixture.Practice.SendAsync(request);
+            Assert.Equal(ServiceFixture.Pdf, await response.Content.ReadAsByteArrayAsync());
+        }
+
+        [Fact]
+        public async Task DailyReportOfEveryFinishedDayReachesGatewayAndMovesStatsDate()
         {
             var report = JsonDocument.Parse((await fixture.WaitForLog("Active-provider report: (.*)")).Groups[1].Value).RootElement;
             Assert.Equal("2026-03-02T00:00:00", report.GetProperty("Date").GetString());
             Assert.Equal(42, report.GetProperty("DatabaseId").GetInt32());
             Assert.Equal(1, report.GetProperty("TotalActiveProviders").GetInt32());
+            await fixture.WaitForLog("Active-provider report: .*\"2026-03-03T00:00:00\"");
 
-            for (int i = 0; i < 100 && LastStatsDate() != new DateTime(2026, 3, 2); ++i)
+            for (int i = 0; i < 600 && LastStatsDate() != DateTime.Today.AddDays(-1); ++i)
             {
                 await Task.Delay(100);
             }
-            Assert.Equal(new DateTime(2026, 3, 2), LastStatsDate());
+            Assert.Equal(DateTime.Today.AddDays(-1), LastStatsDate());
         }
 
         private DateTime? LastStatsDate()
@@ -140,15 +160,15 @@ namespace UnitTests.EndToEnd
             }
         }
 
-        private Task<HttpResponseMessage> SignIn(string otp)
+        private Task<HttpResponseMessage> SignIn(string otp, string url = "auth", string accessToken = "XXX:1:KEY1")
         {
             var form = new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = "PDAWSON", ["password"] = "secret" };
             if (otp != null)
             {
                 form["otp_code"] = otp;
             }
-            var request = new HttpRequestMessage(HttpMethod.Post, "auth") { Content = new FormUrlEncodedContent(form) };
-            request.Headers.Add("access_token", "XXX:1:KEY1");
+            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form) };
+            request.Headers.Add("access_token", accessToken);
             return fixture.Practice.SendAsync(request);
         }
     }

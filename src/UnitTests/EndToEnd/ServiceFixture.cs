@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
@@ -24,6 +25,9 @@ namespace UnitTests.EndToEnd
         // PASSWORD_PLACEHOLDER, encrypted as the INI file holds it.
         private const string CDatabasePassword = "PASSWORD_PLACEHOLDER";
         private const string CEncryptedPassword = "SOFcdjv1d1fXfkhlZbDPNVXZrikk9zK/Q20cA4P0EVw=";
+
+        /// <summary>The PDF blob of result 1 (OBX 2): every byte value, four times.</summary>
+        public static readonly byte[] Pdf = Enumerable.Range(0, 1024).Select(i => (byte)i).ToArray();
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "renmera-e2e-" + Guid.NewGuid().ToString("N"));
         private readonly Uri address;
@@ -63,7 +67,8 @@ Port=5083
             Directory.CreateDirectory(Path.GetDirectoryName(zip));
             using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
             {
-                Write(archive, "CRS_EDOCUMENT/DATA/1", "MSH|^~\\&|LAB|LAB|RENMERA|MED|20260302||ORU^R01|1|P|2.3\rOBX|1|FT|REPORT^^AUSPDI||Haemoglobin 135 g/L\r");
+                Write(archive, "CRS_EDOCUMENT/DATA/1", "MSH|^~\\&|LAB|LAB|RENMERA|MED|20260302||ORU^R01|1|P|2.3\rOBX|1|FT|REPORT^^AUSPDI||Haemoglobin 135 g/L\r"
+                    + "OBX|2|ED|PDF^Report||^application^pdf^Base64^" + Convert.ToBase64String(Pdf) + "\r");
                 Write(archive, "IMAGE/CROPPEDJPG/5", "\u00ff\u00d8 image");
             }
 
