@@ -6,6 +6,7 @@ using EF6Model.Superplus;
 using EntityFramework.Firebird;
 using Microsoft.AspNetCore.Authentication.BearerToken;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Authorization;
 using Microsoft.Extensions.DependencyInjection;
@@ -88,6 +89,8 @@ namespace RenmeraAPI
                 services.AddHostedService<ActiveProviderReportJob>();
             }
 
+            // The bearer tokens are protected with keys of this session only, so that another session's are refused.
+            services.AddDataProtection().SetApplicationName("RenmeraAPI " + configuration.Session);
             services.AddAuthentication(BearerTokenDefaults.AuthenticationScheme)
                 .AddBearerToken(options => options.BearerTokenExpiration = TimeSpan.FromMinutes(configuration.TokenTimeout));
             services.AddAuthorization();

@@ -24,7 +24,7 @@ namespace RenmeraAPI.Controllers
         [HttpGet("{table}/schema")]
         public ActionResult Schema(UseDB db, string table)
         {
-            return Content(rawSchemaProvider.GetTableSchemaHtml(db, table), "text/html");
+            return Raw(() => Content(rawSchemaProvider.GetTableSchemaHtml(db, table), "text/html"));
         }
 
         [HttpGet("{table}/{id}")]

@@ -160,10 +160,27 @@ namespace UnitTests.EndToEnd
         }
 
         [Fact]
+        public async Task TiffPageThatTheTiffDoesNotHoldIsNotFound()
+        {
+            Assert.Equal("image/png", (await service.Get("results/1001/6/pages/2?type=Results")).GetProperty("MimeType").GetString());
+            Assert.Equal(HttpStatusCode.NotFound, (await service.Client.GetAsync("/api/v1/results/1001/6/pages/3?type=Results")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await service.Client.GetAsync("/api/v1/results/1001/6/pages/0?type=Results")).StatusCode);
+        }
+
+        [Fact]
         public async Task DocumentBlobsAndBlobFile()
         {
             Assert.Equal(1, (await service.Get("blobs/1001/1"))[0].GetProperty("DocumentSequence").GetInt32());
             Assert.Equal("Haemoglobin 135 g/L", await service.Client.GetStringAsync("/api/v1/blobs/1001/1/1"));
+        }
+
+        [Fact]
+        public async Task ImageDocumentBlobFile()
+        {
+            Assert.Equal("image/jpeg", (await service.Get("blobs/1001/5?type=DICOMImage"))[0].GetProperty("FileType").GetString());
+            var response = await service.Client.GetAsync("/api/v1/blobs/1001/5/1?type=DICOMImage");
+            Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(new byte[] { 0xff, 0xd8 }, (await response.Content.ReadAsByteArrayAsync())[..2]);
         }
 
         [Fact]
@@ -174,6 +191,14 @@ namespace UnitTests.EndToEnd
             Assert.Equal("Paul", (await service.Get("raw/Superplus/PATIENTS/1001")).GetProperty("FAMILY_NAME").GetString());
             var search = "{\"PredicateType\":\"Parameter\",\"Parameter\":\"GIVEN_NAME\",\"Value\":\"Mary\",\"Operator\":\"StartsWithIgnoreCase\"}";
             Assert.Equal(2, (await service.Get("raw/Superplus/PATIENTS?search=" + System.Uri.EscapeDataString(search))).GetArrayLength());
+        }
+
+        [Fact]
+        public async Task RawSchemaOfUnknownTableIsBadRequest()
+        {
+            var response = await service.Client.GetAsync("/api/v1/raw/Superplus/NO_SUCH_TABLE/schema");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Contains("NO_SUCH_TABLE does not exist", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]

@@ -29,6 +29,9 @@ namespace UnitTests.EndToEnd
         /// <summary>The PDF blob of result 1 (OBX 2): every byte value, four times.</summary>
         public static readonly byte[] Pdf = Enumerable.Range(0, 1024).Select(i => (byte)i).ToArray();
 
+        // Image 6: a TIFF of two pages of 1×1 pixel.
+        private const string CTwoPageTiff = "SUkqAAgAAAAFAAABAwABAAAAAQAAAAEBAwABAAAAAQAAAAYBAwABAAAAAQAAABEBBAABAAAASgAAABcBBAABAAAAAQAAAEwAAACAAAUAAAEDAAEAAAABAAAAAQEDAAEAAAABAAAABgEDAAEAAAABAAAAEQEEAAEAAACOAAAAFwEEAAEAAAABAAAAAAAAAIAA";
+
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "renmera-e2e-" + Guid.NewGuid().ToString("N"));
         private readonly Uri address;
 
@@ -70,6 +73,7 @@ Port=5083
                 Write(archive, "CRS_EDOCUMENT/DATA/1", "MSH|^~\\&|LAB|LAB|RENMERA|MED|20260302||ORU^R01|1|P|2.3\rOBX|1|FT|REPORT^^AUSPDI||Haemoglobin 135 g/L\r"
                     + "OBX|2|ED|PDF^Report||^application^pdf^Base64^" + Convert.ToBase64String(Pdf) + "\r");
                 Write(archive, "IMAGE/CROPPEDJPG/5", "\u00ff\u00d8 image");
+                Write(archive, "IMAGE/CROPPEDJPG/6", System.Text.Encoding.Latin1.GetString(Convert.FromBase64String(CTwoPageTiff)));
             }
 
             Environment.SetEnvironmentVariable("RENMERA_SERVER_FOLDER", Folder);

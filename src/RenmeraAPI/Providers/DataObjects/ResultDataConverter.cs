@@ -101,11 +101,10 @@ namespace RenmeraAPI.Providers.DataObjects
         {
             using (var tiff = OpenTiff(patientId, documentId))
             {
-                if (tiff == null)
+                if (tiff == null || page < 1 || !tiff.SetDirectory((short)(page - 1)))
                 {
                     return null;
                 }
-                tiff.SetDirectory((short)(page - 1));
                 int width = tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt();
                 int height = tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
                 var raster = new int[width * height];
