@@ -35,16 +35,14 @@ namespace RenmeraAPI.WebSocketsClient
         protected override Task ExecuteAsync(CancellationToken stoppingToken)
         {
             var ownUrl = new Uri((configuration.UseHttps ? "https" : "http") + "://localhost:" + configuration.Port);
-            foreach (string gatewayUrl in configuration.GatewayServers)
-            {
-                var processor = new ScopedMessageProcessor(this, new HttpClient { BaseAddress = ownUrl });
-                connections.Add(new SignalRClientMethods(gatewayUrl, configuration.GatewayPracticeId, null, Destination.Practice, processor, logger));
-            }
-            return Task.WhenAll(connections.Zip(configuration.GatewayServers, (connection, gatewayUrl) => Connect(connection, gatewayUrl, stoppingToken)));
+            return Task.WhenAll(configuration.GatewayServers.Select(gatewayUrl => Connect(gatewayUrl, ownUrl, stoppingToken)));
         }
 
-        private async Task Connect(SignalRClientMethods connection, string gatewayUrl, CancellationToken stoppingToken)
+        private async Task Connect(string gatewayUrl, Uri ownUrl, CancellationToken stoppingToken)
         {
+            var processor = new ScopedMessageProcessor(this, new HttpClient { BaseAddress = ownUrl });
+            var connection = new SignalRClientMethods(gatewayUrl, configuration.GatewayPracticeId, null, Destination.Practice, processor, logger);
+            connections.Add(connection);
             while (true)
             {
                 try
