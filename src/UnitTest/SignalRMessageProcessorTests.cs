@@ -379,5 +379,23 @@ namespace UnitTests
 
             Assert.Equal(AuthStatus.Ok, result.Status);
         }
+
+        [Fact]
+        public async Task TestProcessNormalMessagePathWithoutLeadingSlash()
+        {
+            var message = new SignalRRequestMessage { Url = "api/v1/noauth", Query = "?value=something", Method = "GET", Headers = new Dictionary<string, string>() };
+            var mockHandler = new Mock<HttpMessageHandler>(MockBehavior.Strict);
+            mockHandler.Protected()
+                .Setup<Task<HttpResponseMessage>>(
+                    "SendAsync",
+                    ItExpr.Is<HttpRequestMessage>(reqMessage => reqMessage.RequestUri == new Uri(CBaseUrl + "/api/v1/noauth?value=something")),
+                    ItExpr.IsAny<CancellationToken>())
+                .ReturnsAsync(new HttpResponseMessage(HttpStatusCode.OK));
+            var sut = new SignalRMessageProcessor(new HttpClient(mockHandler.Object), new Mock<IApiUserAuthentication>().Object, mockLogger.Object);
+
+            await sut.ProcessNormalMessage(message, CBaseUrl, message.Response = new SignalRResponseMessage());
+
+            Assert.Equal(200, message.Response.Code);
+        }
     }
 }

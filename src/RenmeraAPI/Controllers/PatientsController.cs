@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Serialization;
@@ -108,7 +110,16 @@ namespace RenmeraAPI.Controllers
         private async Task<(RenmeraPatient Patient, ActionResult Outcome)> ReadFhirPatient()
         {
             string json = await new StreamReader(Request.Body).ReadToEndAsync();
-            var patient = patientConverter.ConvertFromFhir(new FhirJsonDeserializer().Deserialize<Patient>(json), out OperationOutcome outcome);
+            RenmeraPatient patient = null;
+            OperationOutcome outcome;
+            try
+            {
+                patient = patientConverter.ConvertFromFhir(new FhirJsonDeserializer().Deserialize<Patient>(json), out outcome);
+            }
+            catch (Exception exception) when (exception is DeserializationFailedException || exception is JsonException)
+            {
+                outcome = OperationOutcome.ForMessage(exception.Message, OperationOutcome.IssueType.Invalid);
+            }
             return (patient, outcome == null ? null : new ContentResult { StatusCode = 400, Content = outcome.ToJson(), ContentType = "application/fhir+json" });
         }
     }

@@ -8,8 +8,8 @@ namespace RenmeraAPI.WebSocketsClient
 {
     /// <summary>
     /// One connection to a gateway hub: the hub calls ProcessMessage with a relayed request, the processor
-    /// answers it, and the answered message goes back through the hub's RecieveMessage. OTP codes are texted
-    /// through the hub's SendTextMessage.
+    /// answers it (500 where it fails), and the answered message goes back through the hub's RecieveMessage. OTP
+    /// codes are texted through the hub's SendTextMessage.
     /// </summary>
     public class SignalRClientMethods : ISignalRMessageProcessor
     {
@@ -58,7 +58,15 @@ namespace RenmeraAPI.WebSocketsClient
 
         async Task ISignalRMessageProcessor.ProcessMessage(SignalRRequestMessage message)
         {
-            await signalRProcessor.ProcessMessage(message);
+            try
+            {
+                await signalRProcessor.ProcessMessage(message);
+            }
+            catch (Exception exception)
+            {
+                logger.LogError(exception, "Gateway request {Method} {Url} failed", message.Method, message.Url);
+                message.Response = new SignalRResponseMessage { Code = 500, Data = exception.Message };
+            }
             await hubConnection.InvokeAsync(CResponseMethod, message);
         }
 

@@ -39,7 +39,7 @@ namespace RenmeraAPI.WebSocketsClient
         {
             var baseUrl = httpClient.BaseAddress.GetLeftPart(UriPartial.Authority);
             message.Response = new SignalRResponseMessage();
-            if (!string.Equals(new Uri(baseUrl + message.Url).AbsolutePath.TrimEnd('/'), CAuthUrl, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(new Uri(baseUrl + "/" + message.Url.TrimStart('/')).AbsolutePath.TrimEnd('/'), CAuthUrl, StringComparison.OrdinalIgnoreCase))
             {
                 await ProcessNormalMessage(message, baseUrl, message.Response);
                 return;
@@ -85,7 +85,7 @@ namespace RenmeraAPI.WebSocketsClient
         public async Task ProcessNormalMessage(SignalRRequestMessage message, string baseUrl, SignalRResponseMessage response)
         {
             logger.LogInformation("Gateway request {Method} {Url}", message.Method, message.Url);
-            var request = new HttpRequestMessage(new HttpMethod(message.Method), baseUrl + message.Url + message.Query);
+            var request = new HttpRequestMessage(new HttpMethod(message.Method), baseUrl + "/" + message.Url.TrimStart('/') + message.Query);
             foreach (var header in message.Headers)
             {
                 request.Headers.TryAddWithoutValidation(header.Key, header.Value);

@@ -157,6 +157,11 @@ namespace UnitTests.EndToEnd
             var contents = await service.Get("results/1?type=EDoc");
             Assert.Equal("Haemoglobin 135 g/L", Encoding.UTF8.GetString(contents.GetProperty("FirstPage").GetProperty("Data").GetBytesFromBase64()));
             Assert.Equal("image/jpeg", (await service.Get("results/1001/5/pages/1?type=Results")).GetProperty("MimeType").GetString());
+            foreach (var summary in (await service.Get("patients/1001/results")).EnumerateArray())
+            {
+                var response = await service.Client.GetAsync($"/api/v1/results/{summary.GetProperty("ResultID")}?type={summary.GetProperty("DocumentType")}");
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            }
         }
 
         [Fact]

@@ -70,5 +70,20 @@ namespace UnitTests
             // Test validation
             mockHubConnection.Verify();
         }
+
+        [Fact]
+        public async Task TestProcessIncomingMessageForwardingFails()
+        {
+            var message = new SignalRRequestMessage { Url = "/api/v1/patient", Method = "GET" };
+            var mockMessage = new Mock<ISignalRMessageProcessor>();
+            var mockHubConnection = new Mock<IHubConnectionWrapper>();
+            mockMessage.Setup(m => m.ProcessMessage(message)).ThrowsAsync(new HttpRequestException("Connection refused"));
+
+            var signalrClient = new SignalRClientMethods(CAPIUrl, "", "", Destination.Practice, _signalRProcessor: mockMessage.Object);
+            signalrClient.SetUpHubConnectionWrapper(mockHubConnection.Object);
+            await ((ISignalRMessageProcessor)signalrClient).ProcessMessage(message);
+
+            mockHubConnection.Verify(m => m.InvokeAsync(CMethodName, It.Is<SignalRRequestMessage>(sent => sent == message && sent.Response.Code == 500)));
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace RenmeraAPI.Providers.Database
             return superplus.UNIFIED_APPOINTMENTS
                 .Where(a => doctorCodes.Contains(a.DOCTOR_CODE.Trim()) && a.START_POINT >= date && a.START_POINT < nextDay
                     && (a.STATUS_CODE == null || a.STATUS_CODE != "CA"))
-                .Select(a => a.DOCTOR_CODE)
+                .Select(a => a.DOCTOR_CODE.Trim())
                 .Distinct()
                 .ToList();
         }
@@ -41,7 +41,7 @@ namespace RenmeraAPI.Providers.Database
             DateTime nextDay = date.AddDays(1);
             return superplus.INVOICES
                 .Where(i => doctorCodes.Contains(i.TREATING_DOCTOR_CODE.Trim()) && i.INVOICE_DATE >= date && i.INVOICE_DATE < nextDay)
-                .Select(i => i.TREATING_DOCTOR_CODE)
+                .Select(i => i.TREATING_DOCTOR_CODE.Trim())
                 .Distinct()
                 .ToList();
         }
@@ -51,7 +51,7 @@ namespace RenmeraAPI.Providers.Database
             DateTime nextDay = date.AddDays(1);
             return clinplus.CRS_ENCOUNTER
                 .Where(e => doctorCodes.Contains(e.DOCTOR_CODE.Trim()) && e.START_DATETIME >= date && e.START_DATETIME < nextDay)
-                .Select(e => e.DOCTOR_CODE)
+                .Select(e => e.DOCTOR_CODE.Trim())
                 .Distinct()
                 .ToList();
         }

@@ -8,7 +8,8 @@ namespace RenmeraAPI.Providers.Database
 {
     /// <summary>
     /// Runs Firebird SQL on the database of the context and maps each row onto T: a single column onto a
-    /// simple type, otherwise each column onto the property of T with the same name (in any case).
+    /// value type or string (NULL as its default), otherwise each column onto the property of T with the same name
+    /// (in any case).
     /// </summary>
     public class RawSqlRunner<TContext> : IRawSqlRunner<TContext> where TContext : DbContext
     {
@@ -32,9 +33,10 @@ namespace RenmeraAPI.Providers.Database
                     {
                         while (reader.Read())
                         {
-                            if (typeof(T).IsPrimitive || typeof(T) == typeof(string))
+                            if (typeof(T).IsValueType || typeof(T) == typeof(string))
                             {
-                                results.Add((T)ConvertValue(reader.GetValue(0), typeof(T)));
+                                object value = ConvertValue(reader.GetValue(0), typeof(T));
+                                results.Add(value == null ? default(T) : (T)value);
                                 continue;
                             }
 

@@ -50,7 +50,7 @@ namespace RenmeraAPI.Providers.RawTables
                 html.Open("tbody");
                 foreach (FieldSchema field in rawGeneralProvider.GetTableSchema(db, tableName))
                 {
-                    html.Row(field.Name, field.Type.Name, field.Size.ToString(), field.PrimaryKey.ToString());
+                    html.Row(field.Name, (Nullable.GetUnderlyingType(field.Type) ?? field.Type).Name, field.Size.ToString(), field.PrimaryKey.ToString());
                 }
                 html.Close("tbody");
             });
