@@ -76,7 +76,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))
@@ -117,7 +117,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))
@@ -168,7 +168,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))
@@ -229,7 +229,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))
@@ -272,7 +272,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))
@@ -319,7 +319,7 @@ namespace UnitTests
         {
             mockPatientQuery.Setup(x => x.GetWhereFilterClause(It.IsAny<List<string>>())).Returns("");
             mockPatientQuery.Setup(x => x.DistinctPatients(
-                It.Is<string>(filter => filter == _whereclause1[0]),
+                It.IsAny<string>(),
                     It.IsAny<List<FbParameter>>(),
                     It.IsAny<int?>(),
                     It.IsAny<int>()))

@@ -340,6 +340,7 @@ namespace UnitTests
             {
                 IClientConfiguration config = new AppConfiguration(this.registry.Object, this.ini.Object);
                 string port = config.CrsServicePort;
+                Assert.Fail("Exception should have been thrown above");
             }
             catch (AppConfigurationException ex)
             {
@@ -364,6 +365,7 @@ namespace UnitTests
             {
                 IClientConfiguration config = new AppConfiguration(this.registry.Object, this.ini.Object);
                 string port = config.ClinicalServicePort;
+                Assert.Fail("Exception should have been thrown above");
             }
             catch (AppConfigurationException ex)
             {
@@ -388,6 +390,7 @@ namespace UnitTests
             {
                 IClientConfiguration config = new AppConfiguration(this.registry.Object, this.ini.Object);
                 string port = config.HiServicePort;
+                Assert.Fail("Exception should have been thrown above");
             }
             catch (AppConfigurationException ex)
             {

@@ -64,6 +64,7 @@ namespace UnitTests.RawAccessTests {
             var rawGeneralProvider = new RawGeneralProvider(mockSuperplus.Object, mockClinplus.Object, mockLogger.Object);
             try {
                 SearchTerm search = rawGeneralProvider.ParseInputString("dasdasdASasfsdfgkgsdkfgsdkgfdfvaskjgfas");
+                Assert.Fail("Exception should have been thrown above");
             } catch (RawTableException e) {
                 Assert.Equal("Failed to parse search query, see InnerException for details", e.Message);
             }

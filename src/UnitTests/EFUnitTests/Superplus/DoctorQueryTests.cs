@@ -373,6 +373,7 @@ namespace UnitTests.EFUnitTests.Superplus
             try
             {
                 List<string> result = query.GetDoctorRoles("NM", out string doctorUsername);
+                Assert.Fail("Exception should have been thrown above");
             }
             catch (InvalidOperationException exception)
             {

@@ -77,6 +77,7 @@ namespace UnitTests.RawAccessTests
             try
             {
                 object results = obj.GetFromTableByID(UseDB.Superplus, "NOT_A_TABLE", "123");
+                Assert.Fail("Exception should have been thrown above");
             } 
             catch(RawTableException exception)
             {
@@ -91,6 +92,7 @@ namespace UnitTests.RawAccessTests
             try
             {
                 object results = obj.GetFromTableByID(UseDB.Superplus, "PATIENTS", "a");
+                Assert.Fail("Exception should have been thrown above");
             }
             catch (RawTableException exception)
             {
