@@ -13,13 +13,13 @@ namespace UnitTests.RawAccessTests {
     public class RawSchemaTests {
 
         private readonly RawSchemaProvider schemaProvider;
-        private readonly Mock<IRawGeneralProvider> mockRawSGeneralProvider;
+        private readonly Mock<IRawGeneralProvider> mockRawGeneralProvider;
         private readonly Mock<ILogger<RawSchemaProvider>> mockLogger;
 
         private const string _testTblName = "TESTTABLE";
 
         public RawSchemaTests() {
-            mockRawSGeneralProvider = new Mock<IRawGeneralProvider>();
+            mockRawGeneralProvider = new Mock<IRawGeneralProvider>();
             mockLogger = new Mock<ILogger<RawSchemaProvider>>();
             //set up the mocked schema result
             List<FieldSchema> schemaList = new List<FieldSchema> {
@@ -38,9 +38,9 @@ namespace UnitTests.RawAccessTests {
                 }
             };
 
-            mockRawSGeneralProvider.Setup(x => x.GetTableSchema(UseDB.Superplus, _testTblName))
+            mockRawGeneralProvider.Setup(x => x.GetTableSchema(UseDB.Superplus, _testTblName))
                 .Returns(schemaList);
-            schemaProvider = new RawSchemaProvider(mockRawSGeneralProvider.Object, mockLogger.Object);
+            schemaProvider = new RawSchemaProvider(mockRawGeneralProvider.Object, mockLogger.Object);
         }
 
         /// <summary>
